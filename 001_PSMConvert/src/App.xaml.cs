@@ -1,0 +1,10 @@
+namespace PSMConvert
+{
+    /// <summary>
+    /// App.xaml 的交互逻辑
+    /// </summary>
+    public partial class App
+    {
+
+    }
+}

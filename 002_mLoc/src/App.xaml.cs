@@ -1,0 +1,9 @@
+using System.Windows;
+
+namespace mLoc
+{
+	public partial class App : Application
+	{
+			
+	}
+}
