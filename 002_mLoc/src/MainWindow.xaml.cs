@@ -2008,6 +2008,78 @@ namespace mLoc
         }
 
         /// <summary>
+        /// load configuration file of pFind 2.8, Comet, Sequest and the engine's own (.txt), in the
+        /// key = value layout that SaveParameters writes
+        /// </summary>
+        private void LoadPTMinerParamList(string strFilename)
+        {
+            string strInfo = null;
+            using (StreamReader sr = new StreamReader(strFilename))
+            {
+                string line;
+                string[] split;
+                Dictionary<string, string> dicParam = new Dictionary<string, string>();
+                string strKey, strValue, strCompare;
+                ArrayList strItem = new ArrayList(new string[] { "precursor_tol", "precursor_tol_type", "fragment_tol", "fragment_tol_type", "fixed_mod_number", "var_mod_number" });
+                if (searchModeComboBox.SelectedIndex == 1) // Open Search
+                {
+                    strItem.Add("precursor_matching_tolerance");
+                    strItem.Add("precursor_matching_tolerance_type");
+                }
+
+                while ((line = sr.ReadLine()) != null)
+                {
+                    strCompare = line.Trim(new char[] { '\r', '\n', '\t', ' ' });
+                    if (strCompare.Equals(string.Empty) || strCompare.Substring(0, 1) == "#" || strCompare.Substring(0, 1) == "[" || strCompare.IndexOf('=') == -1) continue;
+                    split = strCompare.Split(new Char[] { '=' });
+                    strKey = split[0].Trim(new char[] { '\r', '\n', '\t', ' ' });
+                    strValue = split[1].Trim(new char[] { '\r', '\n', '\t', ' ' });
+                    dicParam.Add(strKey, strValue);
+                }
+
+                foreach (string str in strItem)
+                {
+                    if (!dicParam.Keys.Contains(str))
+                    {
+                        System.Windows.MessageBox.Show("Please check the configuration file!\n" + strFilename + " doesn't contain the necessary key \"" + str + "\"");
+                        return;
+                    }
+                }
+
+                precursorTolTextBox.Text = dicParam["precursor_tol"];
+                precursorTolUnitComboBox.SelectedIndex = dicParam["precursor_tol_type"] == "1" ? 1 : 0;
+                strInfo += "precursor tolerance: value and type successfully loaded.\r\n";
+                fragmentTolTextBox.Text = dicParam["fragment_tol"];
+                fragmentTolUnitComboBox.SelectedIndex = dicParam["fragment_tol_type"] == "1" ? 1 : 0;
+                strInfo += "fragment tolerance: value and type successfully loaded.\r\n";
+                if (searchModeComboBox.SelectedIndex == 1)
+                {
+                    peptideTolTextBox.Text = dicParam["precursor_matching_tolerance"];
+                    peptideTolUnitComboBox.SelectedIndex = dicParam["precursor_matching_tolerance_type"] == "1" ? 1 : 0;
+                    strInfo += "precursor matching tolerance: value and type successfully loaded.\r\n";
+                }
+
+                // As in toolbar_load_Click, each modification is taken out of the candidate list so
+                // that none appears on both sides.
+                int iFixedNum = Convert.ToInt32(dicParam["fixed_mod_number"]);
+                for (int kk = 1; kk <= iFixedNum; kk++)
+                {
+                    FixedModListBox.Items.Add(dicParam["fixed_mod_" + kk]);
+                    candidateModList.Remove(dicParam["fixed_mod_" + kk]);
+                }
+                strInfo += "Fixed modification: successfully loaded.\r\n";
+                int iVarNum = Convert.ToInt32(dicParam["var_mod_number"]);
+                for (int kk = 1; kk <= iVarNum; kk++)
+                {
+                    VariableModListBox.Items.Add(dicParam["var_mod_" + kk]);
+                    candidateModList.Remove(dicParam["var_mod_" + kk]);
+                }
+                strInfo += "Variable modification: successfully loaded.\r\n";
+            }
+            MessageBox.Show(strInfo);
+        }
+
+        /// <summary>
         /// load configuration file of pFind 3 & pTMiner
         /// </summary>
         private void buttonAutomaticLoadParam_Click(object sender, RoutedEventArgs e)
@@ -3831,6 +3903,26 @@ namespace mLoc
                         }
                         break;
                     }
+                }
+            }
+            return newVarList;
+        }
+
+        /// <summary>
+        /// get candidation var mod & specificity list from a summary of pFind 2.8, MSFragger, Comet,
+        /// Sequest or the engine itself: a header line, then one tab-separated line per modification
+        /// whose first field is "Name[Site]"
+        /// </summary>
+        private ArrayList LoadPTMinerTargetModSpeci(string strFilename)
+        {
+            ArrayList newVarList = new ArrayList();
+            using (StreamReader sr = new StreamReader(strFilename))
+            {
+                String line = sr.ReadLine(); //first line
+                while ((line = sr.ReadLine()) != null)
+                {
+                    if (line == "") continue;
+                    newVarList.Add(line.Split(new Char[] { '\t' })[0]);
                 }
             }
             return newVarList;
