@@ -81,8 +81,8 @@ namespace mLoc
         private ArrayList LoadInitialCandidateModList()
         {
             // Reads unimod.txt from the current working directory. The first line is a header and
-            // is skipped; every other line contributes its second tab-separated column. A line
-            // with no tab makes [1] throw IndexOutOfRangeException.
+            // is skipped; every other line contributes its second tab-separated column. A blank
+            // line or a line with no tab is skipped.
             ArrayList newCandidateModList = new ArrayList();
             using (StreamReader sr = new StreamReader("unimod.txt"))
             {
@@ -91,8 +91,9 @@ namespace mLoc
                 {
                     // Only the second column is kept, for example the "Phospho (S)" style text
                     // shown in the candidate list.
-                    string modStr = line.Split(new Char[] { '\t' })[1];
-                    newCandidateModList.Add(modStr);
+                    string[] split = line.Split(new Char[] { '\t' });
+                    if (split.Length < 2) continue;
+                    newCandidateModList.Add(split[1]);
                 }
             }
             return newCandidateModList;
@@ -156,7 +157,8 @@ namespace mLoc
                 localParams += GetPrecursorTolerance();
                 localParams += GetFragmentTolerance();
                 // strModDBFilePath is set only after a successful database load and cleared on
-                // failure, so this line appears only when a custom database is actually in use.
+                // failure or a change of engine, so this line appears only when a custom database
+                // is actually in use.
                 if (strModDBFilePath != null)
                 {
                     localParams += "\r\n# path of the modification database of search engine\r\n";
@@ -1008,8 +1010,10 @@ namespace mLoc
                 String line = sr.ReadLine(); //first line
                 while ((line = sr.ReadLine()) != null)
                 {
-                    string modStr = line.Split(new Char[] { '\t' })[1];
-                    newCandidateModList.Add(modStr);
+                    // A blank line or a line with no tab has no second column and is skipped.
+                    string[] split = line.Split(new Char[] { '\t' });
+                    if (split.Length < 2) continue;
+                    newCandidateModList.Add(split[1]);
                 }
             }
             return newCandidateModList;
@@ -1563,7 +1567,10 @@ namespace mLoc
                             candidateModList.Remove(item);
                         }
                     }
-                    strInfo += "successfully loaded.\r\n";
+                    if (flag)
+                    {
+                        strInfo += "successfully loaded.\r\n";
+                    }
 
 
 
@@ -1630,7 +1637,10 @@ namespace mLoc
                             candidateModList.Remove(item);
                         }
                     }
-                    strInfo += "successfully convert to variable modification.\r\n";
+                    if (flag)
+                    {
+                        strInfo += "successfully convert to variable modification.\r\n";
+                    }
                 }
                 // The FASTA path is copied only when annotation is both enabled and checked.
                 if (isAnnotated.IsEnabled)
@@ -2330,6 +2340,11 @@ namespace mLoc
                 {
                     this.SaveParameters(saveFileDialog.FileName);
                 }
+                else
+                {
+                    // Cancelled: nothing is saved, so the engine is not started.
+                    return;
+                }
                 #endregion
 
                 DisableParameterInput();
@@ -2739,6 +2754,7 @@ namespace mLoc
 
             //update the candidate modification list
             candidateModList = LoadInitialCandidateModList();
+            this.strModDBFilePath = null;
             this.ApplyDataBinding();
             this.FixedModListBox.Items.Clear();
             this.VariableModListBox.Items.Clear();
@@ -2896,6 +2912,7 @@ namespace mLoc
             {
                 this.targetMod.IsEnabled = true;
                 this.modSpecificity.IsEnabled = true;
+                this.buttonLoadTargetModification.IsEnabled = this.searchEngineComboBox.SelectedIndex == 0;
             }         
         }
 

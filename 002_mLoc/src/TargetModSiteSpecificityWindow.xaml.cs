@@ -243,11 +243,14 @@ namespace mLoc
             {
                 this.selectModspecificityList.Items.Remove(j);
                 Mod_Speci[this.variableModListBox.SelectedItem.ToString()].Remove(j);
+                // Removing any position breaks "All positions"; only removing a residue breaks
+                // "All amino acids".
+                this.all_pos.IsChecked = false;
+                if (j.Length == 1)
+                {
+                    this.all_amino_acid.IsChecked = false;
+                }
             }
-            // Removing any position breaks both "all" states, so both boxes are unchecked without
-            // being recomputed.
-            this.all_pos.IsChecked = false;
-            this.all_amino_acid.IsChecked = false;
         }
 
         //Clear button
