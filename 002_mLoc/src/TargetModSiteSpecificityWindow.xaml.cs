@@ -293,7 +293,7 @@ namespace mLoc
 		private void all_pos_Click(object sender, RoutedEventArgs e)
         {
             // IsChecked is a nullable bool. Null counts as unchecked here.
-            if (this.all_pos.IsChecked.GetValueOrDefault() && this.all_pos.IsChecked.HasValue)
+            if (this.all_pos.IsChecked == true)
             {
                 this.all_pos_Checked();
             }
@@ -375,7 +375,7 @@ namespace mLoc
         /// <param name="e"></param>
         private void all_amino_acid_Click(object sender, RoutedEventArgs e)
         {
-            if (this.all_amino_acid.IsChecked.GetValueOrDefault() && this.all_amino_acid.IsChecked.HasValue)
+            if (this.all_amino_acid.IsChecked == true)
             {
                 this.all_amino_acid_Checked();
             }
