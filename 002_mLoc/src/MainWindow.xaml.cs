@@ -20,8 +20,7 @@ namespace mLoc
     public partial class MainWindow : Window
     {
         /// <summary>
-        /// Also used as the fallback text written by GetMinimumModificationNumber, which repeats
-        /// the value as "5".
+        /// Also used as the fallback text written by GetMinimumModificationNumber.
         /// </summary>
         private const int DefaultMinModNumber = 5;
         #region properties
@@ -316,9 +315,9 @@ namespace mLoc
         /// Maps true to "1" and false to "0", the encoding the parameter file uses for every yes/no
         /// key.
         /// </summary>
-        private string BoolToYesOrNo(bool nullable)
+        private string BoolToYesOrNo(bool isYes)
         {
-            if (nullable)
+            if (isYes)
             {
                 return "1";
             }
@@ -326,7 +325,7 @@ namespace mLoc
         }
 
         /// <summary>
-        /// Non-integer text falls back to "5", the same value as DefaultMinModNumber. Negative
+        /// Non-integer text falls back to DefaultMinModNumber. Negative
         /// integers are written through unchanged here; IsInputValid rejects them before a save.
         /// </summary>
         private string GetMinimumModificationNumber()
@@ -335,7 +334,7 @@ namespace mLoc
             string strMinModuNumber = this.minimumModNumberTextBox.Text;
             if (!int.TryParse(this.minimumModNumberTextBox.Text, out minModNum))
             {
-                strMinModuNumber = "5";
+                strMinModuNumber = DefaultMinModNumber.ToString();
             }
             return "min_mod_number = " + strMinModuNumber + "\r\n";
         }
@@ -493,11 +492,10 @@ namespace mLoc
             foreach (string localModConstraint in this.modSpecificity.Items)
             {
                 iCount++;
-                string localStr = localModConstraint;
                 // Each item must hold at least one space, because items[1] is read
                 // unconditionally. Items without sites (no " (") come from the specificity editor
                 // when nothing was chosen, and IsInputFull rejects them before saving.
-                string[] items = localStr.Split(new char[] { ' ', '\r', '\n' });
+                string[] items = localModConstraint.Split(new char[] { ' ', '\r', '\n' });
                 string strMod = items[0];
                 strMod += " ";
                 items[1] = items[1].TrimStart(new char[] { '(' });
@@ -1318,11 +1316,11 @@ namespace mLoc
                     {
                         flag = true;
                         string strCombinedMgfFileName = null;
-                        for (int i_1 = 1; i_1 <= num; i_1++)
+                        for (int iPath = 1; iPath <= num; iPath++)
                         {
                             // Keys msmspath2..msmspathN are not among the required keys, so a
                             // missing one throws KeyNotFoundException.
-                            if (!File.Exists(dicParam["msmspath" + i_1.ToString()]))
+                            if (!File.Exists(dicParam["msmspath" + iPath.ToString()]))
                             {
                                 flag = false;
                                 break;
@@ -1339,9 +1337,9 @@ namespace mLoc
                                 byte[] lineEnd = new byte[] { (byte)' ', (byte)'\r', (byte)'\n' };
                                 using (FileStream output = new FileStream(strCombinedMgfFileName, FileMode.Create, FileAccess.Write))
                                 {
-                                    for (int i_1 = 1; i_1 <= num; i_1++)
+                                    for (int iPath = 1; iPath <= num; iPath++)
                                     {
-                                        using (FileStream input = File.OpenRead(dicParam["msmspath" + i_1.ToString()]))
+                                        using (FileStream input = File.OpenRead(dicParam["msmspath" + iPath.ToString()]))
                                         {
                                             input.CopyTo(output);
                                         }
@@ -1433,9 +1431,9 @@ namespace mLoc
                         {
                             string modAscii = null;
                             flag = true;
-                            for (int i_2 = 0; i_2 < alNames.Count; i_2++)
+                            for (int iName = 0; iName < alNames.Count; iName++)
                             {
-                                string name = alNames[i_2].ToString();
+                                string name = alNames[iName].ToString();
                                 if (name.Contains("])"))
                                 {
                                     int iMid = name.IndexOf("](");
@@ -1919,9 +1917,6 @@ namespace mLoc
 
                 string[] SelectedMOD;
 
-                string[] split1;
-                string[] ResultModAscii;
-                int num = 0;
                 // MSFragger numbers variable modifications 01..16, and each key present is
                 // expanded the same way as in LoadMSFraggerCandidateModList.
                 foreach (string str in new string[] {"01","02","03","04","05","06","07","08","09","10","11","12","13","14","15","16" })
