@@ -79,23 +79,12 @@ namespace mLoc
         /// </summary>
         private ArrayList LoadInitialCandidateModList()
         {
-            // Reads unimod.txt from the current working directory. The first line is a header and
-            // is skipped; every other line contributes its second tab-separated column. A blank
-            // line or a line with no tab is skipped.
-            ArrayList newCandidateModList = new ArrayList();
-            using (StreamReader sr = new StreamReader("unimod.txt"))
-            {
-                String line = sr.ReadLine();
-                while ((line = sr.ReadLine()) != null)
-                {
-                    // Only the second column is kept, for example the "Phospho (S)" style text
-                    // shown in the candidate list.
-                    string[] split = line.Split(new Char[] { '\t' });
-                    if (split.Length < 2) continue;
-                    newCandidateModList.Add(split[1]);
-                }
-            }
-            return newCandidateModList;
+            // Reads unimod.txt from the current working directory. It has the same layout as a
+            // PTMiner modification list: the first line is a header and is skipped; every other
+            // line contributes its second tab-separated column, for example the "Phospho (S)"
+            // style text shown in the candidate list. A blank line or a line with no tab is
+            // skipped.
+            return LoadPTMinerCandidateModList("unimod.txt");
         }
 
         #endregion
